@@ -51,9 +51,7 @@ namespace ResBuilder
             {
                 string resFileName = Path.GetFileNameWithoutExtension(file.FullName) + ".resource";
                 Console.WriteLine("ResBuilder: processing {0} -> {1}", file.Name, resFileName);
-                // The short name resolves against the working directory, not the tool's folder, so
-                // the tool should run from its own folder.
-                GenerateResourceFile(file.Name, resFileName);
+                GenerateResourceFile(file.FullName, Path.Combine(appPath, resFileName));
                 Console.WriteLine("");
             }
         }
@@ -71,19 +69,15 @@ namespace ResBuilder
 
                 resWriter = new ResourceWriter(resFile);
 
-                // The cast to XmlElement throws on comments or text between entries, and that
-                // exception is not caught here.
-                foreach (XmlElement el in doc.DocumentElement.ChildNodes)
+                foreach (XmlElement el in doc.DocumentElement.SelectNodes("*"))
                 {
-                    // An entry without a name attribute makes the indexer return null, so this
-                    // line throws outside the XmlException handler.
                     string resName = el.Attributes["name"].InnerText;
                     string resText = el.InnerText;
                     Console.WriteLine("\tWriting resource: {0} = {1}", resName, resText);
                     resWriter.AddResource(resName, resText);
                 }
             }
-            catch (XmlException)
+            catch (Exception)
             {
                 Console.WriteLine("Xml load error.");
                 return;

@@ -51,20 +51,22 @@ public class ResBuilderTests : IDisposable
     [Fact]
     public void ConvertsOneFile()
     {
-        string xml = Xml("strings.xml", "<resources><string name=\"Hello\">Hello, world</string><string name=\"Bye\">Goodbye</string></resources>");
+        string xml = Xml("strings.xml", "<resources><string name=\"Hello\">Hello, world</string><!-- farewell --><string name=\"Bye\">Goodbye</string></resources>");
         string res = Path.Combine(dir, "strings.resource");
         Run(Tool, dir, xml, res);
         Assert.Equal(new Dictionary<string, string> { ["Hello"] = "Hello, world", ["Bye"] = "Goodbye" }, Read(res));
     }
 
     [Fact]
-    public void AllConvertsEveryXmlInTheToolsFolder()
+    public void AllConvertsEveryXmlInTheToolsFolderGoingOnAfterAnError()
     {
         foreach (string f in new[] { "ResBuilder.dll", "ResBuilder.runtimeconfig.json" })
             File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(dir, f));
         Xml("a.xml", "<resources><string name=\"A\">one</string></resources>");
         Xml("b.xml", "<resources><string name=\"B\">two</string></resources>");
-        Run(Path.Combine(dir, "ResBuilder.dll"), dir, "-all");
+        Xml("c.xml", "<resources><string>no name</string></resources>");
+        string output = Run(Path.Combine(dir, "ResBuilder.dll"), Path.GetTempPath(), "-all");
+        Assert.Contains("c.xml -> c.resource\nXml load error.", output);
         Assert.Equal("one", Read(Path.Combine(dir, "a.resource"))["A"]);
         Assert.Equal("two", Read(Path.Combine(dir, "b.resource"))["B"]);
     }
